@@ -84,6 +84,7 @@ public class ConstantObj : MonoBehaviour
     public string m_localCacheExt = ".llc";
     public string m_secretKey = "SECRET_KEY_PLACEHOLDER";
     public string m_appDirRoot = "http://localhost/layoutserver.example/";
+    public string m_internetCheckURL = "http://www.google.com";
     public string m_appScripts = "scripts/";
     public string m_tmpDirRoot = "tmp/";
     public string m_appLayouts = "layouts/";
@@ -325,7 +326,7 @@ public class ConstantObj : MonoBehaviour
 
     private IEnumerator ProcessRefreshInternet()
     {
-        WWW www = new WWW("http://www.google.com");
+        WWW www = new WWW(m_internetCheckURL);
 
         yield return www;
 
@@ -700,11 +701,11 @@ public class ConstantObj : MonoBehaviour
         {
             if (GetBuildIndexCount(m_currentPlayer) <= 1 && m_isNew)
             {
-                return false;
+                return true;
             }
         }
 
-        return true;
+        return false;
     }
 
     public void DeleteAllBuilds(Player a_player)
@@ -889,7 +890,7 @@ public class ConstantObj : MonoBehaviour
 
     public void DeleteCurrentBuildSaveFile()
     {
-        if (File.Exists(GetCurrentBuildFilename()))
+        if (File.Exists(Application.persistentDataPath + "/" + m_buildFolder + "/" + GetCurrentBuildFilename()))
         {
             File.Delete(Application.persistentDataPath + "/" + m_buildFolder + "/" + GetCurrentBuildFilename());
         }

@@ -227,11 +227,15 @@ public class PanelMainMenuCheck : PanelBase
 	}
 
 	/// <summary>
-	/// a_build is dereferenced at once, so every caller must pass a build, even for DELETE_PLAYER.
+	/// With no layout, as for DELETE_PLAYER, the label keeps its original text.
 	/// </summary>
 	public void Show(Status a_status, Player a_player = null, Build a_build = null, ListItemPlayer a_currentListItemPlayer = null, ListItemBuild a_currentListItemBuild = null)
 	{
-		if (a_build.IsLocal())
+		if (a_build == null)
+		{
+			m_label.text = m_originalMsg;
+		}
+		else if (a_build.IsLocal())
 		{
 			m_label.text = "Delete layout: " + a_build.GetName() + "?";
 		}
@@ -244,11 +248,11 @@ public class PanelMainMenuCheck : PanelBase
 		// their own.
 		m_status = a_status;
 		
-		if (m_status == Status.UPLOAD)
+		if (a_build != null && m_status == Status.UPLOAD)
 		{
 			m_label.text = "Upload layout " + a_build.GetName() + "?";
 		}
-		else if (m_status == Status.DOWNLOAD)
+		else if (a_build != null && m_status == Status.DOWNLOAD)
 		{
 			m_label.text = "Download layout " + a_build.GetName() + "?";
 		}

@@ -47,11 +47,9 @@ public class PanelOptions : PanelBase
 			UIEventListener.Get(m_sliderSoundFXBtn.gameObject).onPress += OnPress;
 		}
 
-		// The restore purchases button is always removed at start, so its OnClick branch is never
-		// reached from it.
 		if (m_restorePurchases)
 		{
-			Destroy(m_restorePurchases.gameObject);
+			UIEventListener.Get(m_restorePurchases.gameObject).onClick += OnClick;
 		}
 	}
 	
@@ -67,8 +65,6 @@ public class PanelOptions : PanelBase
 			StatsController.Instance.LogEventWithParameters("Main Menu", new System.Collections.Generic.Dictionary<string, string>() { { "OnClick", a_obj.name} });
 		}
 
-		// m_restorePurchases is destroyed in Start, so by the time this runs the reference no
-		// longer matches a live object.
 		if (a_obj == m_restorePurchases.gameObject)
 		{
 			if (PurchaseController.Instance)

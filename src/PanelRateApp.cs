@@ -77,8 +77,7 @@ public class PanelRateApp : PanelBase
 			// The rating is stored before the store page opens, so the reward cannot be collected
 			// a second time.
 			StartCoroutine(ProcessReward());
-			// The Android URL is opened on every platform; m_urlIOS is never read.
-			Application.OpenURL(m_urlAndroid);
+			Application.OpenURL(Application.platform == RuntimePlatform.IPhonePlayer ? m_urlIOS : m_urlAndroid);
 		}
 		else if (a_obj == m_btnCheckNo.gameObject)
 		{
