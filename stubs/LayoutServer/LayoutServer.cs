@@ -206,10 +206,10 @@ public class LayoutServer
     {
         string text = F(a_form, "search_str");
         int limit = int.TryParse(F(a_form, "listing_limit"), out int l) ? Math.Max(l, 0) : 100;
-        IEnumerable<Layout> found = m_layouts.Values.Where(x => x.m_data["name"].Contains(text, StringComparison.OrdinalIgnoreCase));
+        IEnumerable<Layout> found = m_layouts.Values.Where(a_layout => a_layout.m_data["name"].Contains(text, StringComparison.OrdinalIgnoreCase));
         found = F(a_form, "listing_status") == "votes"
-            ? found.OrderByDescending(x => int.Parse(x.m_data["votes"])).ThenByDescending(x => x.m_order)
-            : found.OrderByDescending(x => x.m_order);
+            ? found.OrderByDescending(a_layout => int.Parse(a_layout.m_data["votes"])).ThenByDescending(a_layout => a_layout.m_order)
+            : found.OrderByDescending(a_layout => a_layout.m_order);
         List<Layout> results = found.Take(limit).ToList();
         Dictionary<string, object> list = new Dictionary<string, object> { ["count"] = results.Count.ToString() };
         for (int i = 0; i < results.Count; ++i)
