@@ -146,7 +146,7 @@ public class OnlineTests : GameTest
 		Frames(1);
 
 		Confirm(PanelMainMenuCheck.Status.DOWNLOAD, OnlineBuild(id, 1f));
-		RunUntil(() => Notification.Instance.m_label.text.Contains("Download successful"));
+		RunUntil(() => Notification.Instance.m_label.text.Contains("Download successful") && MainMenu.Instance.m_screenshotDisplay.mainTexture != null);
 		Frames(1);
 
 		Assert.True(File.Exists(m_dataPath + "/layouts/" + id + ".twb"));
