@@ -32,9 +32,19 @@ public static class Scenes
 	public static void HandleInput(string a_line)
 	{
 		string[] words = a_line.Trim().Split(' ');
+		string last = words[words.Length - 1];
+		KeyCode key;
+		float value = 0f;
 		if (words[0] == "key")
 		{
-			Engine.KeyUp(Enum.Parse<KeyCode>(words[1]));
+			if (Enum.TryParse(last, out key))
+			{
+				Engine.KeyUp(key);
+			}
+			else
+			{
+				Debug.Log("No key " + last);
+			}
 			return;
 		}
 
@@ -51,11 +61,15 @@ public static class Scenes
 		}
 		else if (words[0] == "press" && UIEventListener.Get(go).onPress != null)
 		{
-			UIEventListener.Get(go).onPress(go, words[words.Length - 1] == "down");
+			UIEventListener.Get(go).onPress(go, last == "down");
+		}
+		else if (words[0] == "slide" && !float.TryParse(last, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+		{
+			Debug.Log("No number " + last);
 		}
 		else if (words[0] == "slide")
 		{
-			go.GetComponent<UISlider>().value = float.Parse(words[words.Length - 1], CultureInfo.InvariantCulture);
+			go.GetComponent<UISlider>().value = value;
 		}
 	}
 
@@ -73,17 +87,7 @@ public static class Scenes
 		}
 		else if (a_level == ConstantObj.LoadingSceneName)
 		{
-			// The Loading scene's loader: a stored layout is loaded from its file, else the scene
-			// asked for comes next.
-			if (ConstantObj.Instance.LoadFromFile())
-			{
-				ConstantObj.Instance.SetLoadFromFile(false);
-				ConstantObj.Instance.LoadBuildFromFile(ConstantObj.Instance.GetCurrentBuildFilename(ConstantObj.Instance.LoadFromFileIsOnlineBuild()));
-			}
-			else
-			{
-				ConstantObj.Instance.LoadNextScene();
-			}
+			Add<LoadingController>("LoadingController");
 		}
 
 		foreach (GameObject go in s_building)

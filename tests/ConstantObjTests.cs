@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -209,6 +210,15 @@ public class ConstantObjTests : GameTest
 
 		Input("key Escape");
 		Assert.True(Engine.QuitRequested);
+	}
+
+	[Fact]
+	public void TheStartLogsAndSkipsAMistypedLineAndQuitsOnEscape()
+	{
+		Console.SetIn(new StringReader("key Foo\nslide MusicSlider abc\nkey Escape\n"));
+		Assert.Equal(0, Program.Main(new[] { m_dataPath, Server.m_root }));
+		Assert.Contains("No key Foo", m_log.ToString());
+		Assert.Contains("No number abc", m_log.ToString());
 	}
 
 	[Fact]
