@@ -33,10 +33,9 @@ public static class Scenes
 	{
 		string[] words = a_line.Trim().Split(' ');
 		string last = words[words.Length - 1];
-		KeyCode key;
-		float value = 0f;
 		if (words[0] == "key")
 		{
+			KeyCode key;
 			if (Enum.TryParse(last, out key))
 			{
 				Engine.KeyUp(key);
@@ -63,13 +62,17 @@ public static class Scenes
 		{
 			UIEventListener.Get(go).onPress(go, last == "down");
 		}
-		else if (words[0] == "slide" && !float.TryParse(last, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
-		{
-			Debug.Log("No number " + last);
-		}
 		else if (words[0] == "slide")
 		{
-			go.GetComponent<UISlider>().value = value;
+			float value;
+			if (float.TryParse(last, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+			{
+				go.GetComponent<UISlider>().value = value;
+			}
+			else
+			{
+				Debug.Log("No number " + last);
+			}
 		}
 	}
 
