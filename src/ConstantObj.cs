@@ -1187,6 +1187,7 @@ public class ConstantObj : MonoBehaviour
             }
 
             m_transitioningCheckingAccountExists = false;
+            m_checkingIfAccountExits = false;
         }
         else
         {
@@ -1412,6 +1413,9 @@ public class ConstantObj : MonoBehaviour
             {
                 print("www.error: " + www.error);
             }
+
+            UploadFailed(www.error);
+            yield break;
         }
         else
         {
@@ -1529,6 +1533,9 @@ public class ConstantObj : MonoBehaviour
             {
                 print("www.error: " + www.error);
             }
+
+            UploadFailed(www.error);
+            yield break;
         }
         else
         {
@@ -1818,6 +1825,19 @@ public class ConstantObj : MonoBehaviour
      *  Deal with file transfers
      * 
      */
+    private void UploadFailed(string a_error)
+    {
+        if (MainMenu.Instance)
+        {
+            MainMenu.Instance.ShowUploadProgress(false);
+        }
+
+        if (Notification.Instance)
+        {
+            Notification.Instance.Show("Upload failed: " + a_error, Notification.NotificationStatus.ERROR);
+        }
+    }
+
     public void UploadLayoutFile()
     {
         if (!IsAccountLoaded())
@@ -1909,6 +1929,8 @@ public class ConstantObj : MonoBehaviour
         if (www.error != null)
         {
             Debug.Log(www.error);
+            UploadFailed(www.error);
+            yield break;
         }
         Debug.Log(www.text);
 
@@ -1928,6 +1950,10 @@ public class ConstantObj : MonoBehaviour
         if (CheckCurrentBuildScreenshotExists(!m_currentBuild.IsLocal()))
         {
             StartCoroutine(ProcessUploadLayoutImageFile(localImageURL, tmpImageFilename, a_layoutFilename, false, string.Empty, string.Empty));
+        }
+        else
+        {
+            UploadLayout(a_layoutFilename);
         }
     }
 
@@ -2009,6 +2035,8 @@ public class ConstantObj : MonoBehaviour
         if (www.error != null)
         {
             Debug.Log(www.error);
+            UploadFailed(www.error);
+            yield break;
         }
         Debug.Log(www.text);
 
@@ -2077,7 +2105,7 @@ public class ConstantObj : MonoBehaviour
         content += "\"registered\": \"" + registered + "\",";
         content += "\"last_updated\": \"" + last_updated + "\",";
         content += "\"file_dir\": \"" + file_dir + "\",";
-        content += "\"name\": \"" + name + "\",";
+        content += "\"name\": \"" + name.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",";
         content += "\"version\": \"" + version + "\",";
         content += "\"votes\": \"" + votes + "\"";
         content += "} ]";

@@ -77,19 +77,19 @@ public class PanelOptions : PanelBase
 	private void OnPress(GameObject a_obj, bool a_pressing)
 	{
 		// A press on either the slider or its thumb button marks that slider as being dragged.
-		if (a_obj == m_sliderMusic.gameObject)
+		if (m_sliderMusic && a_obj == m_sliderMusic.gameObject)
 		{
 			m_sliderMusicBtnPressed = a_pressing;
 		}
-		else if (a_obj == m_sliderMusicBtn.gameObject)
+		else if (m_sliderMusicBtn && a_obj == m_sliderMusicBtn.gameObject)
 		{
 			m_sliderMusicBtnPressed = a_pressing;
 		}
-		else if (a_obj == m_sliderSoundFX.gameObject)
+		else if (m_sliderSoundFX && a_obj == m_sliderSoundFX.gameObject)
 		{
 			m_sliderSoundFXBtnPressed = a_pressing;
 		}
-		else if (a_obj == m_sliderSoundFXBtn.gameObject)
+		else if (m_sliderSoundFXBtn && a_obj == m_sliderSoundFXBtn.gameObject)
 		{
 			m_sliderSoundFXBtnPressed = a_pressing;
 		}

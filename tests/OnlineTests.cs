@@ -75,6 +75,18 @@ public class OnlineTests : GameTest
 	}
 
 	[Fact]
+	public void AFailedAccountCheckStillLetsTheAccountLoad()
+	{
+		Scenes.Start(m_dataPath, Server.m_root);
+		string scripts = Game.m_appScripts;
+		Game.m_appScripts = "http://127.0.0.1:1/scripts/";
+		RunUntil(() => m_log.ToString().Contains("www.error"));
+		Game.m_appScripts = scripts;
+
+		RunUntil(() => Game.IsAccountLoaded());
+	}
+
+	[Fact]
 	public void UploadingSendsTheLayoutAndItsScreenshotAndASecondUploadUpdatesIt()
 	{
 		SignIn();
@@ -89,6 +101,42 @@ public class OnlineTests : GameTest
 		Confirm(PanelMainMenuCheck.Status.UPLOAD, build);
 		RunUntil(() => m_log.ToString().Contains("Layout Updated, Results = " + id));
 		Assert.Equal(id, build.GetOnlineID());
+	}
+
+	[Fact]
+	public void ALayoutWithNoScreenshotStillUploads()
+	{
+		SignIn();
+		Build build = SaveNewLayout("Bare " + m_token);
+		File.Delete(ScreenshotUtils.Instance.GetScreenshotLocation(build, false));
+		Input("key Escape");
+		Frames(2);
+
+		Confirm(PanelMainMenuCheck.Status.UPLOAD, build);
+		RunUntil(() => build.GetOnlineID() > 0);
+		Assert.False(MainMenu.Instance.m_uploadProgress.activeSelf);
+		Assert.Contains("New upload successful", Notification.Instance.m_label.text);
+	}
+
+	[Fact]
+	public void AFailedUploadStopsThereAndSaysSo()
+	{
+		SignIn();
+		Build build = SaveNewLayout("Lost " + m_token);
+		Input("key Escape");
+		Frames(2);
+		Game.m_appScripts = "http://127.0.0.1:1/scripts/";
+		int logged = m_log.ToString().Length;
+
+		Confirm(PanelMainMenuCheck.Status.UPLOAD, build);
+		RunUntil(() => !MainMenu.Instance.m_uploadProgress.activeSelf);
+		Assert.Contains("Upload failed", Notification.Instance.m_label.text);
+		Assert.DoesNotContain("layout_func.php", m_log.ToString().Substring(logged));
+
+		RunUntil(() => GameObject.Find("Notification") == null);
+		Game.UploadLayout(Game.BuildNameString(build) + ".twb");
+		RunUntil(() => GameObject.Find("Notification") != null);
+		Assert.Contains("Upload failed", Notification.Instance.m_label.text);
 	}
 
 	[Fact]

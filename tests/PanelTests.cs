@@ -125,6 +125,11 @@ public class PanelTests : GameTest
 
 		Start();
 		Assert.Equal(0.25f, GameObject.Find("MusicSlider").GetComponent<UISlider>().value);
+
+		GameObject.Find("PanelOptions").GetComponent<PanelOptions>().m_sliderMusicBtn = null;
+		Input("press SoundFXSlider down");
+		Input("slide SoundFXSlider 0.5");
+		Assert.Equal(0.5f, SoundManager.Instance.GetSoundFXVolume());
 	}
 
 	[Fact]
